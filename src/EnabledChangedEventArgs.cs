@@ -1,0 +1,7 @@
+namespace QuaraRix.Shared
+{
+    public class EnabledChangedEventArgs
+    {
+        public bool Enabled { get; set; }
+    }
+}
