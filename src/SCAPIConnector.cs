@@ -12,7 +12,7 @@ namespace QuaraRix.Shared {
     /// <summary>
     /// Links one ShowDriver to the main program over the local pipe "QuaraRix.RemoteDriver". It
     /// registers the driver on every connect and forwards its events only after registration
-    /// returned OK.
+    /// returned Success.
     /// </summary>
     public class SCAPIConnector
     {
@@ -37,7 +37,7 @@ namespace QuaraRix.Shared {
             }
             this.element = element;
 
-            // Handlers are attached before the pipe exists. ForwardEvent drops events until an OK
+            // Handlers are attached before the pipe exists. ForwardEvent drops events until a Success
             // register reply is stored.
             element.ControlEvent += new MsgControlEventHandler(ForwardEvent);
             element.FunctionFeedbackEvent += new MsgFunctionFeedbackHandler(ForwardEvent);
@@ -134,7 +134,7 @@ namespace QuaraRix.Shared {
             // Read once into a local so the null check and the Result check use the same reply
             // even if it is replaced meanwhile.
             var reply = registerReply;
-            if (reply != null && reply.Result == RegisterResult.OK)
+            if (reply != null && reply.Result == RegisterResult.Success)
             {
                 Send(e);
             }

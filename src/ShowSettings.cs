@@ -1,10 +1,6 @@
 using System;
 using System.Windows.Forms;
-using SharedUtil;
-using Acn.Sdt;
 using Newtonsoft.Json;
-using Acn.Packets;
-using Acn.Plugins;
 using QuaraRix.Shared.Parameters;
 using System.Numerics;
 

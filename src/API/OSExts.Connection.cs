@@ -11,4 +11,8 @@ namespace QuaraRix.Shared.API
 		where TWrite : class;
 
 	public delegate void PipeExceptionEventHandler(Exception exception);
+
+	public delegate void ConnectionMessageEventHandler<TRead, TWrite>(NamedPipeConnection<TRead, TWrite> connection, TRead message)
+		where TRead : class
+		where TWrite : class;
 }

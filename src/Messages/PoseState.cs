@@ -1,0 +1,9 @@
+namespace QuaraRix.Shared.Messages
+{
+    /// <summary>
+    /// The value of a PoseUpdate control event.
+    /// </summary>
+    public class PoseState
+    {
+    }
+}
