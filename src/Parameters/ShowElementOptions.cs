@@ -526,7 +526,7 @@ namespace QuaraRix.Shared.Parameters
                     case ParameterType.Int:
                         return Convert.ToInt32(Value) == Convert.ToInt32(o.Value);
                     case ParameterType.Float:
-                        return Convert.ToDouble(Value) == Convert.ToDouble(o.Value);
+                        return Convert.ToSingle(Value) == Convert.ToSingle(o.Value);
                     default:
                         return Convert.ToString(Value).Equals(Convert.ToString(o.Value));
                 }
