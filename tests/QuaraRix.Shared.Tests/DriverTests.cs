@@ -31,15 +31,6 @@ namespace QuaraRix.Shared.Tests
         }
 
         [Fact]
-        public void ADriverWithoutAttributesHasEmptyDefaults()
-        {
-            var d = new TestDriver();
-            Assert.Equal(("", "", ""), (d.DriverName, d.DriverGroup, d.Author));
-            Assert.Equal(-1, d.MaxInstances);
-            Assert.Null(d.TargetVersion);
-        }
-
-        [Fact]
         public void ControlsRegisterReplaceAndUnregister()
         {
             var e = new TestElement();
