@@ -284,7 +284,7 @@ namespace QuaraRix.Shared.Tests
             var e = new TestElement("failing") { EnableResult = false };
             var failed = new List<bool>();
             e.EnableFailed += (s, a) => failed.Add(a.Enabled);
-            e.EnabledChanged += (s, a) => Assert.True(false, "no change expected");
+            e.EnabledChanged += (s, a) => Assert.Fail("no change expected");
 
             Assert.False(e.SetEnabled(true));
             e.EnableThrows = true;
