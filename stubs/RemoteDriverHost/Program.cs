@@ -6,6 +6,7 @@
 // When the driver goes, it waits for the next one; it ends when its standard input closes.
 using System;
 using System.Globalization;
+using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Threading;
@@ -60,7 +61,7 @@ namespace RemoteDriverHost
                             Receive(connection, message);
                         }
                     }
-                    catch (Exception e)
+                    catch (IOException e)
                     {
                         Console.WriteLine("pipe error: " + e.Message);
                     }

@@ -4,7 +4,8 @@ using System.Threading;
 namespace QuaraRix.Shared.API.Threading
 {
 	/// <summary>
-	/// Runs one action on a background thread and tells whether it ended or threw.
+	/// Runs one action on a background thread and tells whether it ended or threw. The abort of
+	/// background threads when the process ends is not reported.
 	/// </summary>
 	internal class Worker
 	{
@@ -22,7 +23,7 @@ namespace QuaraRix.Shared.API.Threading
 			{
 				action();
 			}
-			catch (Exception e)
+			catch (Exception e) when (!(e is ThreadAbortException))
 			{
 				Error?.Invoke(e);
 				return;
