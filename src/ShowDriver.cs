@@ -876,7 +876,7 @@ namespace QuaraRix.Shared
         /// <param name="feedback">Feedback.</param>
         public void FireControlFeedbackEvent(MsgFunctionFeedback feedback)
         {
-            ControlFeedbackEvent?.Invoke(this, EventArgs.Empty);
+            ControlFeedbackEvent?.Invoke(this, feedback);
         }
 
         #region Enable/Disable/Restart/Finish functions

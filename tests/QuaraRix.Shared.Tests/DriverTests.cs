@@ -255,10 +255,11 @@ namespace QuaraRix.Shared.Tests
             Assert.NotSame(control, asyncEvent);
             Assert.Equal("Go", asyncEvent.ControlID);
 
-            int feedbacks = 0;
-            e.ControlFeedbackEvent += (s, a) => feedbacks++;
-            e.FireControlFeedbackEvent(new MsgFunctionFeedback());
-            Assert.Equal(1, feedbacks);
+            EventArgs received = null;
+            e.ControlFeedbackEvent += (s, a) => received = a;
+            var feedback = new MsgFunctionFeedback { AssociatedFunctionID = "Play" };
+            e.FireControlFeedbackEvent(feedback);
+            Assert.Same(feedback, received);
         }
 
         [Fact]
