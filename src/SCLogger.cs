@@ -70,7 +70,8 @@ namespace QuaraRix.Shared
                 evt.timestamp = DateTime.Now;
                 // Unlike Log, the event is raised asynchronously, and only the exception message
                 // is sent, without the stack trace.
-                LogEvent.BeginInvoke(null, evt, null, null);
+                foreach (var d in LogEvent.GetInvocationList())
+                    ((SCLoggerLogEventHandler)d).BeginInvoke(null, evt, null, null);
             }
             else
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -51,10 +52,12 @@ namespace QuaraRix.Shared.Tests
         [Fact]
         public void AnExceptionReachesSubscribersAsItsMessage()
         {
-            MsgLogEvent logged = null;
-            var done = new ManualResetEventSlim();
-            SCLoggerLogEventHandler handler = (s, e) => { logged = e; done.Set(); };
-            SCLogger.LogEvent += handler;
+            var logged = new ConcurrentBag<MsgLogEvent>();
+            var done = new CountdownEvent(2);
+            SCLoggerLogEventHandler window = (s, e) => { logged.Add(e); done.Signal(); };
+            SCLoggerLogEventHandler file = (s, e) => { logged.Add(e); done.Signal(); };
+            SCLogger.LogEvent += window;
+            SCLogger.LogEvent += file;
             try
             {
                 SCLogger.LogException(LogLevel.Critical, "thrown", new InvalidOperationException("bad state"));
@@ -62,10 +65,11 @@ namespace QuaraRix.Shared.Tests
             }
             finally
             {
-                SCLogger.LogEvent -= handler;
+                SCLogger.LogEvent -= window;
+                SCLogger.LogEvent -= file;
             }
 
-            Assert.Equal((LogLevel.Critical, "thrown", "bad state"), (logged.Level, logged.ModuleID, logged.Message));
+            Assert.All(logged, e => Assert.Equal((LogLevel.Critical, "thrown", "bad state"), (e.Level, e.ModuleID, e.Message)));
         }
 
         [Fact]
