@@ -44,6 +44,8 @@ namespace QuaraRix.Shared
                     return ControlType.Axis;
                 case ControlEventType.SelectorChanged:
                     return ControlType.Selector;
+                case ControlEventType.PoseUpdate:
+                    return ControlType.Pose;
 
                 case ControlEventType.Signal:
                     return ControlType.Signal;

@@ -81,6 +81,7 @@ namespace QuaraRix.Shared.Tests
             Assert.Equal(ControlType.Encoder, SharedUtil.EventControlType(ControlEventType.EncoderMoved));
             Assert.Equal(ControlType.Axis, SharedUtil.EventControlType(ControlEventType.AxisMoved));
             Assert.Equal(ControlType.Selector, SharedUtil.EventControlType(ControlEventType.SelectorChanged));
+            Assert.Equal(ControlType.Pose, SharedUtil.EventControlType(ControlEventType.PoseUpdate));
             Assert.Equal(ControlType.Signal, SharedUtil.EventControlType(ControlEventType.Signal));
             Assert.Equal(ControlType.TimecodeSync, SharedUtil.EventControlType(ControlEventType.TimecodeSync));
             Assert.Equal(ControlType.DMXSync, SharedUtil.EventControlType(ControlEventType.DMXSync));
