@@ -144,10 +144,11 @@ namespace QuaraRix.Shared.Tests
         {
             var e = new TestElement();
             var ran = new List<string>();
-            foreach (var id in new[] { "Play", "Enable Element", "Change Element Page", "Refresh Element" })
+            var ids = new[] { "Play", "Enable Element", "Change Element Page", "Refresh Element" };
+            foreach (var id in ids)
                 e.Func(new Function(id, id, ControlType.Button), t => ran.Add(t.FunctionID));
 
-            foreach (var id in new[] { "Play", "Enable Element", "Change Element Page", "Refresh Element" })
+            foreach (var id in ids)
                 e.ExecuteFunction(Util.Trigger(id));
 
             Assert.Equal(new[] { "Enable Element", "Change Element Page", "Refresh Element" }, ran);
