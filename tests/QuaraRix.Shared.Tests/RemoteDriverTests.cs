@@ -92,6 +92,8 @@ namespace QuaraRix.Shared.Tests
                     var jsonReader = new PipeStreamReader<IMsgComm>(client);
                     json.WriteObject(new MsgControlEvent { ControlID = "Go", value = 0.25 });
                     Assert.Equal(0.25, Assert.IsType<MsgControlEvent>(jsonReader.ReadObject()).ValueDouble);
+                    json.WriteObject(new MsgControlEvent { ControlID = "Go", value = new System.Collections.ArrayList { 1 } });
+                    Assert.Null(jsonReader.ReadObject());
 
                     ExtensibilityPoint.CreateSerializer = () => new XMLFormatterSerializer();
                     new PipeStreamWriter<string>(server).WriteObject("cue 1");
