@@ -90,8 +90,9 @@ namespace QuaraRix.Shared.Tests
                 {
                     var json = new PipeStreamWriter<IMsgComm>(server);
                     var jsonReader = new PipeStreamReader<IMsgComm>(client);
-                    json.WriteObject(new MsgControlEvent { ControlID = "Go", value = 0.25 });
-                    Assert.Equal(0.25, Assert.IsType<MsgControlEvent>(jsonReader.ReadObject()).ValueDouble);
+                    json.WriteObject(new MsgControlEvent { ControlID = "Lumière", value = 0.25 });
+                    var read = Assert.IsType<MsgControlEvent>(jsonReader.ReadObject());
+                    Assert.Equal(("Lumière", 0.25), (read.ControlID, read.ValueDouble));
                     json.WriteObject(new MsgControlEvent { ControlID = "Go", value = new System.Collections.ArrayList { 1 } });
                     Assert.Null(jsonReader.ReadObject());
 

@@ -48,7 +48,7 @@ namespace QuaraRix.Shared.API.IO.Serialization
         {
             try
             {
-                string json = Encoding.ASCII.GetString(data);
+                string json = Encoding.UTF8.GetString(data);
                 return (T)JsonConvert.DeserializeObject(json, serSettings);
             }
             catch (Exception e)
@@ -64,7 +64,7 @@ namespace QuaraRix.Shared.API.IO.Serialization
             try
             {
                 string json = JsonConvert.SerializeObject(value, Newtonsoft.Json.Formatting.Indented, serSettings);
-                return Encoding.ASCII.GetBytes(json);
+                return Encoding.UTF8.GetBytes(json);
             }
             catch (Exception e)
             {
