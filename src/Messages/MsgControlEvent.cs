@@ -43,7 +43,8 @@ namespace QuaraRix.Shared.Messages
                 Timestamp = Timestamp,
                 Type = Type,
                 value = value,
-                SignalFlow = this.SignalFlow
+                ElementsOnPath = new List<String>(ElementsOnPath),
+                SignalFlow = this.SignalFlow.Clone()
             };
         }
         public bool IsButtonType()

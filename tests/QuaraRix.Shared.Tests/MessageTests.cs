@@ -14,10 +14,13 @@ namespace QuaraRix.Shared.Tests
         {
             var e = new MsgControlEvent { ElementID = "el", ControlID = "Go", Type = ControlEventType.ButtonReleased, value = 0f };
             e.ElementsOnPath.Add("other");
+            e.SignalFlow.AppendToFlow("other");
             var clone = e.Clone();
+            clone.ElementsOnPath.Add("next");
+            clone.SignalFlow.AppendToFlow("next");
             Assert.Equal((e.ElementID, e.ControlID, e.Type, e.Timestamp, e.value), (clone.ElementID, clone.ControlID, clone.Type, clone.Timestamp, clone.value));
-            Assert.Same(e.SignalFlow, clone.SignalFlow);
-            Assert.Empty(clone.ElementsOnPath);
+            Assert.Equal(("other", "other next"), (string.Join(" ", e.ElementsOnPath), string.Join(" ", clone.ElementsOnPath)));
+            Assert.Equal(("other", "other next"), (string.Join(" ", e.SignalFlow.FlowPath), string.Join(" ", clone.SignalFlow.FlowPath)));
 
             var checks = new Func<MsgControlEvent, bool>[] { m => m.IsButtonPressType(), m => m.IsButtonReleaseType(), m => m.IsFaderMoveEvent(), m => m.IsFaderTouchEvent(), m => m.IsEncoderMoveEvent(), m => m.IsAxisMoveEvent() };
             for (int type = 0; type <= (int)ControlEventType.SelectorChanged; type++)
