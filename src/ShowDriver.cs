@@ -529,7 +529,10 @@ namespace QuaraRix.Shared
         {
             Function alreadthere = functionList.SingleOrDefault(p => p.ID == func.ID);
             if (alreadthere != null)
+            {
                 functionList.Remove(alreadthere);
+                luaFunctionList.Remove(luaFunctionList.FirstOrDefault(l => l.DriverFunction == alreadthere));
+            }
 
             functionList.Add(func);
             bool changedAction = false;

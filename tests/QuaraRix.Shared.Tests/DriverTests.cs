@@ -98,6 +98,7 @@ namespace QuaraRix.Shared.Tests
             e.FuncNonVoid(new Function("F", "second", ControlType.Fader), t => "second");
 
             Assert.Equal("second", e.FunctionList.Single().Description);
+            Assert.Equal("second", e.LUAFunctionList.Single().DriverFunction.Description);
             Assert.Equal("second", e.ExecuteFunction(Util.Trigger("F")));
         }
 
