@@ -568,6 +568,8 @@ namespace QuaraRix.Shared
             if (tmpFunc != null)
             {
                 functionList.Remove(tmpFunc);
+                actions.Remove(functionID);
+                luaFunctionList.Remove(luaFunctionList.FirstOrDefault(l => l.DriverFunction == tmpFunc));
                 if (fireEvent && FunctionsChanged != null)
                     FunctionsChanged(this, EventArgs.Empty);
             }

@@ -69,7 +69,8 @@ namespace QuaraRix.Shared.Tests
                 ["On"] = ParameterDefinition.CreateBoolean("on", true),
             };
             var function = new Function("Go To Cue!", "goes", ControlType.Button, descriptor);
-            e.Func(function, t => { });
+            bool ran = false;
+            e.Func(function, t => ran = true);
             e.FuncNonVoid(new Function("Get", "gets", ControlType.None), t => 1);
 
             Assert.True(e.HasFunc("Go To Cue!"));
@@ -84,7 +85,11 @@ namespace QuaraRix.Shared.Tests
             Assert.False(e.LUAFunctionList[1].IsVoid);
 
             e.UnregisterFunc("Go To Cue!");
+            e.SetEnabled(true);
             Assert.False(e.HasFunc("Go To Cue!"));
+            Assert.Equal("Get", e.LUAFunctionList.Single().LUAFunctionName);
+            e.ExecuteFunction(Util.Trigger("Go To Cue!"));
+            Assert.False(ran);
             Assert.False(e.HasFunctionsForUI());
             Assert.Equal(3, changes);
         }
