@@ -105,6 +105,7 @@ namespace QuaraRix.Shared
                     catch
                     {
                         // this means the port is open by someone else
+                        listening--;
                         throw new Exception("Could not open UDP port " + port.ToString());
                     }
 

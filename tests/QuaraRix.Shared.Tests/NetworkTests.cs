@@ -23,6 +23,12 @@ namespace QuaraRix.Shared.Tests
             var received = new BlockingCollection<byte[]>();
             listener.NewMessageReceived += (s, a) => received.Add(a.bytes);
 
+            using (var other = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                other.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+                other.Bind(new IPEndPoint(IPAddress.Any, port));
+                Assert.Throws<Exception>(() => listener.Open());
+            }
             listener.Open();
             var client = listener.Client;
             listener.Open();
