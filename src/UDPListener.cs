@@ -153,11 +153,19 @@ namespace QuaraRix.Shared
                     {
                         while (listening > 0)
                         {
-                            // Handlers run on this background thread. A handler that throws ends
-                            // the loop, as does a closed socket.
-                            byte[] bytes = Client.Receive(ref ep);
+                            // Handlers run on this background thread. A handler that throws, or a
+                            // receive error, is written out and the loop goes on; after the last
+                            // Close the error ends the loop.
+                            try
+                            {
+                                byte[] bytes = Client.Receive(ref ep);
 
-                            NewMessageReceived?.Invoke(this, new UDPListenerMessageArgs(bytes));
+                                NewMessageReceived?.Invoke(this, new UDPListenerMessageArgs(bytes));
+                            }
+                            catch (Exception ex) when (listening > 0)
+                            {
+                                Console.WriteLine("Error in UDPListener: " + ex.ToString());
+                            }
                         }
                     }
                     catch (Exception ex)

@@ -21,7 +21,12 @@ namespace QuaraRix.Shared.Tests
             var listener = UDPListener.Get(port);
             Assert.Same(listener, UDPListener.Get(port));
             var received = new BlockingCollection<byte[]>();
-            listener.NewMessageReceived += (s, a) => received.Add(a.bytes);
+            listener.NewMessageReceived += (s, a) =>
+            {
+                received.Add(a.bytes);
+                if (a.bytes.Length == 1)
+                    throw new InvalidOperationException("a handler fails");
+            };
 
             using (var other = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
             {
@@ -35,7 +40,11 @@ namespace QuaraRix.Shared.Tests
             Assert.Same(client, listener.Client);
             listener.Close();
             using (var sender = new UdpClient())
+            {
+                sender.Send(new byte[] { 9 }, 1, new IPEndPoint(IPAddress.Loopback, port));
+                Assert.True(received.TryTake(out _, 5000));
                 sender.Send(new byte[] { 1, 2, 3 }, 3, new IPEndPoint(IPAddress.Loopback, port));
+            }
 
             Assert.True(received.TryTake(out var bytes, 5000));
             Assert.Equal(new byte[] { 1, 2, 3 }, bytes);
