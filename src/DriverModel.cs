@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using Newtonsoft.Json;
 
 
 
@@ -27,10 +28,13 @@ namespace QuaraRix.Shared
     /// Binds one argument of a Lua function to a driver parameter, by name and optionally by
     /// definition.
     /// </summary>
+    [Serializable]
     public class LUAFunctionArg
     {
         public string ArgName { get; private set; }
+        [JsonProperty]
         public string MappedParameterName { get; private set; }
+        [JsonProperty]
         public ParameterDefinition MappedParameter { get; private set; }
 
         public LUAFunctionArg(string argName, string mappedParamName, ParameterDefinition mappedParam = null)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using QuaraRix.Shared.API.IO.Serialization;
 using QuaraRix.Shared.Messages;
 using QuaraRix.Shared.Parameters;
 using Xunit;
@@ -82,6 +83,10 @@ namespace QuaraRix.Shared.Tests
             Assert.Equal(("GoToCue", true), (lua.LUAFunctionName, lua.IsVoid));
             Assert.Equal(new[] { "p_cuenumber", "p_name", "p_on" }, lua.Args.Select(a => a.ArgName));
             Assert.Equal(new[] { "5", "'x'", "true" }, lua.Args.Select(a => a.ValueLUAString));
+            Assert.NotEmpty(new BinaryFormatterSerializer().Serialize(lua));
+            var json = new JsonFormatterSerializer();
+            var copy = json.Deserialize<LUAFunction>(json.Serialize(lua));
+            Assert.Equal(lua.Args.Select(a => a.ArgName + a.MappedParameterName + a.ValueLUAString), copy.Args.Select(a => a.ArgName + a.MappedParameterName + a.ValueLUAString));
             Assert.False(e.LUAFunctionList[1].IsVoid);
 
             e.UnregisterFunc("Go To Cue!");
