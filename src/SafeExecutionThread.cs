@@ -77,10 +77,12 @@ namespace QuaraRix.Shared
                         // Dedup key is the hash of prefix plus message. The same message under the
                         // same prefix dumps once, while a new message text dumps again.
                         int hash = (messagePrefix + e.Message).GetHashCode();
-                        if (!dumped.Contains(hash))
+                        bool firstDump;
+                        lock (dumped)
+                            firstDump = dumped.Add(hash);
+                        if (firstDump)
                         {
                             SharedUtil.LoadAndSave.DumpException(e, messagePrefix);
-                            dumped.Add(hash);
                         }
                     }
                     catch
