@@ -276,7 +276,7 @@ namespace QuaraRix.Shared.Parameters
             foreach (var p in this.Keys)
             {
                 if (!other.ContainsKey(p)) return false;
-                if (!this[p].Equals(other[p])) return false;
+                if (!object.Equals(this[p], other[p])) return false;
             }
             return true;
         }
@@ -508,7 +508,7 @@ namespace QuaraRix.Shared.Parameters
 
         public override bool Equals(object obj)
         {
-            if (obj.GetType() == typeof(ParameterVar))
+            if (obj?.GetType() == typeof(ParameterVar))
             {
                 ParameterVar o = (ParameterVar)obj;
                 bool same = o.ValueType == ValueType;
