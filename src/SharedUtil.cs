@@ -119,7 +119,7 @@ namespace QuaraRix.Shared
 
                     // Names have one-second resolution. A second dump in the same second reuses
                     // the name, and File.Create replaces the earlier file.
-                    var fileName = string.Format("{0:yyyy-MM-dd_hh-mm-ss}", DateTime.Now) + ".showcdump";
+                    var fileName = string.Format("{0:yyyy-MM-dd_HH-mm-ss}", DateTime.Now) + ".showcdump";
                     if (string.IsNullOrEmpty(fileName)) return null;
 
                     fileName = Path.Combine(dumpsFolder, fileName);
@@ -152,7 +152,7 @@ namespace QuaraRix.Shared
             /// <summary>
             /// Recursive, with inner exceptions nested under "InnerException". Each frame becomes
             /// "Namespace.Type.Method : line,col", where line and column are 0 when no symbol file
-            /// is available. Data keys and values are stored as their ToString text.
+            /// is available. Data keys and values are stored as their ToString text, a null value as null.
             /// </summary>
             private static JObject GetExceptionJObject(Exception e)
             {
@@ -178,7 +178,7 @@ namespace QuaraRix.Shared
                     JObject dataJson = new JObject();
                     foreach (var key in e.Data.Keys)
                     {
-                        dataJson.Add(key.ToString(), e.Data[key].ToString());
+                        dataJson.Add(key.ToString(), e.Data[key]?.ToString());
                     }
                     res["Data"] = dataJson;
                 }
