@@ -243,7 +243,7 @@ namespace QuaraRix.Shared.Parameters
             {
                 if (this.ContainsKey(p))
                 {
-                    if (this[p].Value != list[p].Value)
+                    if (!object.Equals(this[p].Value, list[p].Value))
                         this.Set(p, list[p].clone(), !emitEvent);
                 }
                 else
