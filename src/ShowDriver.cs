@@ -440,7 +440,7 @@ namespace QuaraRix.Shared
             else if ((tmpCtrl.Type != type) || (tmpCtrl.Feedback != feedback))
             {
                 UnregisterControl(ID, false);
-                RegisterControl(ID, type, feedback);
+                return RegisterControl(ID, type, feedback);
             }
             return false;
         }
