@@ -39,7 +39,8 @@ namespace QuaraRix.Shared
 
         /// <summary>
         /// On first use for ip, opens a socket and sets the count to 1. Later calls return the same
-        /// socket and add one to the count. Returns null for a null ip or when opening throws.
+        /// socket and add one to the count. Returns null for a null ip or when opening throws; the
+        /// socket is then disposed and the error logged.
         /// Connect runs only when remoteIP is given and remotePort is positive.
         /// </summary>
         public static ArtNetSocket SocketUp(IPAddress ip, IPAddress remoteIP = null, int remotePort = -1)
@@ -71,8 +72,11 @@ namespace QuaraRix.Shared
                     ipCount[ip] = 1;
                     return sockets[ip];
                 }
-                catch
+                catch (Exception e)
                 {
+                    sockets.TryGetValue(ip, out var failed);
+                    failed?.Dispose();
+                    SCLogger.Log(LogLevel.Error, "ArtNetSocketPool", "Error opening socket: " + e.Message);
                     return null;
                 }
             }
