@@ -73,6 +73,7 @@ namespace QuaraRix.Shared.API
                     }
                 }
             }
+            mre.Dispose();
         }
     }
 }
