@@ -41,7 +41,7 @@ namespace QuaraRix.Shared
                 get { return _x; }
                 set
                 {
-                    bool changed = (this._x == value) ? false : true;
+                    bool changed = this._x != value;
                         _x = value;
 
                     if (changed)
@@ -54,7 +54,7 @@ namespace QuaraRix.Shared
                 get { return _y; }
                 set
                 {
-                    bool changed = (this._y == value) ? false : true;
+                    bool changed = this._y != value;
                     _y = value;
 
                     if (changed)
