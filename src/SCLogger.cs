@@ -33,7 +33,7 @@ namespace QuaraRix.Shared
         {
             // Passes levels whose value is not above the set level; the default set level is
             // Error. Success passes whatever level is set.
-            if (level <= (LogLevel)this.level || level == LogLevel.Success)
+            if (level <= this.level || level == LogLevel.Success)
             {
                 Log(level, ModuleIdentifier, message);
             }

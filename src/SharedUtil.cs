@@ -123,12 +123,12 @@ namespace QuaraRix.Shared
                     if (string.IsNullOrEmpty(fileName)) return null;
 
                     fileName = Path.Combine(dumpsFolder, fileName);
-                    var jsonData = JsonConvert.SerializeObject(new JObject() { ["version"] = System.Windows.Forms.Application.ProductVersion.ToString(), ["error"] = GetExceptionJObject(ex) }, Formatting.Indented);
+                    var jsonData = JsonConvert.SerializeObject(new JObject() { ["version"] = System.Windows.Forms.Application.ProductVersion, ["error"] = GetExceptionJObject(ex) }, Formatting.Indented);
 
                     using (FileStream fs = File.Create(fileName))
                     {
                         Byte[] jsonDataBytes = System.Text.Encoding.UTF8.GetBytes(jsonData);
-                        fs.Write(jsonDataBytes, 0, (int)jsonDataBytes.Length);
+                        fs.Write(jsonDataBytes, 0, jsonDataBytes.Length);
                         fs.Close();
                     }
 

@@ -840,7 +840,7 @@ namespace QuaraRix.Shared
                 ControlID = controlName,
                 ElementID = ID,
                 Type = ControlEventType.ButtonPressed,
-                value = (Single)1.0f
+                value = 1.0f
             };
             GenerateControlEvent(this, msg);
         }
@@ -856,7 +856,7 @@ namespace QuaraRix.Shared
                 ControlID = controlName,
                 ElementID = ID,
                 Type = ControlEventType.ButtonReleased,
-                value = (Single)0.0f
+                value = 0.0f
             };
             GenerateControlEvent(this, msg);
         }
@@ -1011,7 +1011,7 @@ namespace QuaraRix.Shared
         /// </summary>
         public bool HasGUI
         {
-            get { return (GetType().GetCustomAttributes(typeof(ShowElementDriverGUI), true).FirstOrDefault() as ShowElementDriverGUI) is ShowElementDriverGUI; }
+            get { return GetType().GetCustomAttributes(typeof(ShowElementDriverGUI), true).FirstOrDefault() is ShowElementDriverGUI; }
         }
 
         /// <summary>

@@ -22,8 +22,7 @@ namespace QuaraRix.Shared.API
         {
             // Ids start at 1 and rise with each call for the life of the process; the third
             // connection gets id 3 and the name "Client 3".
-            var conn = new NamedPipeConnection<TRead, TWrite>(++_lastId, "Client " + _lastId, pipeStream);
-            return conn;
+            return new NamedPipeConnection<TRead, TWrite>(++_lastId, "Client " + _lastId, pipeStream);
         }
     }
 }
