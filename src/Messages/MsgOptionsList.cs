@@ -5,7 +5,7 @@ namespace QuaraRix.Shared.Messages
 {
 
     /// <summary>
-    /// Register a list of functions on a driver
+    /// Register a list of options on a driver
     /// </summary>
     [Serializable]
     public class MsgOptionsList
