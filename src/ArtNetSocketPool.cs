@@ -92,11 +92,11 @@ namespace QuaraRix.Shared
             lock (lockPool)
             {
                 IPAddress id = null;
-                foreach (var kpt in sockets.Keys)
+                foreach (var ip in sockets.Keys)
                 {
-                    if (sockets[kpt] == socket)
+                    if (sockets[ip] == socket)
                     {
-                        id = kpt;
+                        id = ip;
                     }
                 }
                 if (id != null)

@@ -55,11 +55,11 @@ namespace QuaraRix.Shared
             t.Interrupt();
         }
 
-        public void Run(Action test, string messagePrefix = null)
+        public void Run(Action action, string messagePrefix = null)
         {
             try
             {
-                test.Invoke();
+                action.Invoke();
             }
             catch (ThreadInterruptedException)
             {

@@ -527,11 +527,11 @@ namespace QuaraRix.Shared
         /// <param name="voidFunc"></param>
         protected void RegisterFunctionNonVoid(Function func, Func<MsgFunctionTrigger, object> action, bool voidFunc = false)
         {
-            Function alreadthere = functionList.SingleOrDefault(p => p.ID == func.ID);
-            if (alreadthere != null)
+            Function alreadyThere = functionList.SingleOrDefault(p => p.ID == func.ID);
+            if (alreadyThere != null)
             {
-                functionList.Remove(alreadthere);
-                luaFunctionList.Remove(luaFunctionList.FirstOrDefault(l => l.DriverFunction == alreadthere));
+                functionList.Remove(alreadyThere);
+                luaFunctionList.Remove(luaFunctionList.FirstOrDefault(l => l.DriverFunction == alreadyThere));
             }
 
             functionList.Add(func);
