@@ -466,8 +466,7 @@ namespace QuaraRix.Shared
         /// <returns></returns>
         protected bool HasControl(String controlID)
         {
-            ElementControl tmpCtrl = controls.FirstOrDefault(o => o.ID == controlID);
-            return tmpCtrl != null;
+            return controls.FirstOrDefault(o => o.ID == controlID) != null;
         }
 
         /// <summary>
@@ -513,8 +512,7 @@ namespace QuaraRix.Shared
         /// <param name="action">Action to be executed when function is called</param>
         protected void RegisterFunction(Function func, Action<MsgFunctionTrigger> action)
         {
-            var func_wrap = new Func<MsgFunctionTrigger, object>((x) => { action(x); return null; });
-            RegisterFunctionNonVoid(func, func_wrap, true);
+            RegisterFunctionNonVoid(func, (x) => { action(x); return null; }, true);
         }
 
         /// <summary>
@@ -582,8 +580,7 @@ namespace QuaraRix.Shared
         /// <returns>Returns true if it is registered, otherwise false</returns>
         protected bool HasFunction(String functionID)
         {
-            Function tmpFunc = FunctionList.FirstOrDefault(o => o.ID == functionID);
-            return tmpFunc != null;
+            return FunctionList.FirstOrDefault(o => o.ID == functionID) != null;
         }
 
         /// <summary>

@@ -34,8 +34,8 @@ namespace QuaraRix.Shared.Messages
         public virtual MsgFunctionFeedback Clone()
         {
             var obj = CreateInstanceForClone();
-            obj.FeedbackElementID = (string)FeedbackElementID?.Clone();
-            obj.AssociatedFunctionID = (string)AssociatedFunctionID?.Clone();
+            obj.FeedbackElementID = FeedbackElementID;
+            obj.AssociatedFunctionID = AssociatedFunctionID;
             obj.ParametersFilter = ParametersFilter?.clone();
             obj.ControlType = ControlType;
             obj.value = value;
